@@ -107,10 +107,10 @@ namespace SnapDrive.Nsf.Core
             if (string.IsNullOrEmpty(compareTo.SourceVolumeName) || string.IsNullOrEmpty(this.SourceVolumeName) || string.Compare(compareTo.SourceVolumeName, this.SourceVolumeName) != 0)
                 return false;
 
-            if (string.IsNullOrEmpty(compareTo.DestinationVserverName) || string.IsNullOrEmpty(this.DestinationVserverName) || StorageSystemManager.GetStorageSystemId(compareTo.DestinationVserverName) != StorageSystemManager.GetStorageSystemId(this.DestinationVserverName)) 
+            if (string.IsNullOrEmpty(compareTo.DestinationVserverName) != string.IsNullOrEmpty(this.DestinationVserverName) || (!string.IsNullOrEmpty(this.DestinationVserverName) && StorageSystemManager.GetStorageSystemId(compareTo.DestinationVserverName) != StorageSystemManager.GetStorageSystemId(this.DestinationVserverName))) 
                 return false;
 
-            if (string.IsNullOrEmpty(compareTo.DestinationVolumeName) || string.IsNullOrEmpty(this.DestinationVolumeName) || string.Compare(compareTo.DestinationVolumeName, this.DestinationVolumeName) != 0)
+            if (string.IsNullOrEmpty(compareTo.DestinationVolumeName) != string.IsNullOrEmpty(this.DestinationVolumeName) || (!string.IsNullOrEmpty(this.DestinationVolumeName) && string.Compare(compareTo.DestinationVolumeName, this.DestinationVolumeName) != 0))
                 return false;
 
             if (string.IsNullOrEmpty(compareTo.SnapshotName) || string.IsNullOrEmpty(this.SnapshotName) || string.Compare(compareTo.SnapshotName, this.SnapshotName) != 0)

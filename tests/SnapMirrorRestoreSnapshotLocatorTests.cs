@@ -24,6 +24,10 @@ public class SnapMirrorRestoreSnapshotLocatorTests
         SnapMirrorRestoreSnapshotLocatorDic locators = new SnapMirrorRestoreSnapshotLocatorDic();
         locators.Add(Locator("vs1"), snapshotUuids);
         Assert.Same(snapshotUuids, locators[Locator("vs1-mgmt")]);
+
+        List<string> sourceOnlyUuids = new List<string> { "uuid-on-vs1" };
+        locators.Add(new SnapMirrorRestoreSnapshotLocator("vs1", "vol_projects", "daily.0001", null), sourceOnlyUuids);
+        Assert.Same(sourceOnlyUuids, locators[new SnapMirrorRestoreSnapshotLocator("vs1-mgmt", "vol_projects", "daily.0001", null)]);
     }
 
     [Fact]
