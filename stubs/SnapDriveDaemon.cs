@@ -1,12 +1,16 @@
 // Stand-in for the legacy SnapDrive daemon of a host: a net.tcp listener on 127.0.0.1:808 that answers the
-// SDAdmin_v10 contract over the .NET message framing with the binary session encoder. It keeps the
-// autosupport requests it receives and answers SDAdminGetDisks with its host's disks.
+// SDAdmin_v10 contract over the .NET message framing with the binary session encoder, upgraded to TLS with a
+// certificate for localhost that it makes and adds to this user's trusted roots while it runs; a session that is
+// not upgraded is closed. It keeps the autosupport requests it receives and answers SDAdminGetDisks with its host's disks.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel.Channels;
 using System.Text;
 using System.Threading.Tasks;
@@ -21,6 +25,8 @@ namespace SnapDrive.Stubs
 
         private TcpListener listener;
 
+        private X509Certificate2 certificate;
+
         public List<VDInfo> Disks
         {
             get;
@@ -33,6 +39,16 @@ namespace SnapDrive.Stubs
 
         public void Start()
         {
+            using (RSA key = RSA.Create(2048))
+            {
+                CertificateRequest request = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                SubjectAlternativeNameBuilder names = new SubjectAlternativeNameBuilder();
+                names.AddDnsName("localhost");
+                request.CertificateExtensions.Add(names.Build());
+                certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+            }
+
+            TrustedRoots(store => store.Add(X509CertificateLoader.LoadCertificate(certificate.RawData)));
             listener = new TcpListener(IPAddress.Loopback, 808);
             listener.Start();
             Task.Run(async () =>
@@ -48,13 +64,23 @@ namespace SnapDrive.Stubs
         public void Stop()
         {
             listener.Stop();
+            TrustedRoots(store => store.Remove(certificate));
+        }
+
+        private static void TrustedRoots(Action<X509Store> change)
+        {
+            using (X509Store store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+            {
+                store.Open(OpenFlags.ReadWrite);
+                change(store);
+            }
         }
 
         private void Serve(TcpClient client)
         {
             using (client)
             {
-                NetworkStream stream = client.GetStream();
+                Stream stream = client.GetStream();
                 BinaryReader reader = new BinaryReader(stream);
                 BinaryWriter writer = new BinaryWriter(stream);
                 MessageEncoder encoder = new BinaryMessageEncodingBindingElement().CreateMessageEncoderFactory().CreateSessionEncoder();
@@ -73,7 +99,22 @@ namespace SnapDrive.Stubs
                         case 0x02:
                             reader.ReadBytes(reader.Read7BitEncodedInt());
                             break;
+                        case 0x09:
+                            reader.ReadBytes(reader.Read7BitEncodedInt());
+                            writer.Write((byte)0x0A);
+                            writer.Flush();
+                            SslStream tls = new SslStream(stream);
+                            tls.AuthenticateAsServer(certificate);
+                            stream = tls;
+                            reader = new BinaryReader(stream);
+                            writer = new BinaryWriter(stream);
+                            break;
                         case 0x0C:
+                            if (!(stream is SslStream))
+                            {
+                                return;
+                            }
+
                             writer.Write((byte)0x0B);
                             break;
                         case 0x06:
