@@ -68,7 +68,7 @@ namespace SnapDrive.Nsf.Core
                     }
                     else
                     {
-                        NsfException e = new NsfException(SDResources.EMSAUTOS_ERRORFAILE_372, SDResources.BACKUPHE_PLEASECHEC_339);
+                        NsfException e = new NsfException(SDResources.EMS_STORAGE_SYSTEM_NOT_FOUND, SDResources.CHECK_PARAMETERS);
                         NsfLogger.LogError(e.ToString());
                         throw e;
                     }
@@ -127,7 +127,7 @@ namespace SnapDrive.Nsf.Core
                 if (response.Message.SDError != 0)
                 {
                     //Fill the remaining response elements, as per message received from next layer.
-                    response.Message.Message = SDResources.EMSAUTOS_ERRORSENDI_373 + Environment.NewLine + sendEmsResponse.Result.Message;
+                    response.Message.Message = SDResources.SENDING_EMS_AUTOSUPPORT_FAILED + Environment.NewLine + sendEmsResponse.Result.Message;
                 }
 
                 return response;
@@ -174,14 +174,14 @@ namespace SnapDrive.Nsf.Core
 				//Request sanity test 
                 if(request == null || (request.StorageResource == null && string.IsNullOrEmpty(request.StorageSystemName)) || request.AutosupportMessage == null)
                 {
-                    NsfException e = new NsfException(SDResources.EMSAUTOS_ERRORINVAL_374, SDResources.BACKUPHE_PLEASECHEC_339);
+                    NsfException e = new NsfException(SDResources.INVALID_EMS_AUTOSUPPORT_REQUEST, SDResources.CHECK_PARAMETERS);
                     NsfLogger.LogError(e.ToString());
                     throw e;
                 }
 
                 if(string.IsNullOrEmpty(request.StorageSystemName) && request.StorageResource != null && string.IsNullOrEmpty(request.StorageResource.ResourceName)) 
                 {
-                    NsfException e = new NsfException(SDResources.EMSAUTOS_ERRORINVAL_374, SDResources.BACKUPHE_PLEASECHEC_339);
+                    NsfException e = new NsfException(SDResources.INVALID_EMS_AUTOSUPPORT_REQUEST, SDResources.CHECK_PARAMETERS);
                     NsfLogger.LogError(e.ToString());
                     throw e;
                 }

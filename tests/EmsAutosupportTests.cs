@@ -55,13 +55,13 @@ public class EmsAutosupportTests
     {
         SDMessage noTarget = EmsAutosupportManager.SendEmsAutosupport(new SDAdminSendAutosupportRequest { AutosupportMessage = new AutosupportMessage() }).Message;
         Assert.NotEqual(0, noTarget.SDError);
-        Assert.Equal(SDResources.EMSAUTOS_ERRORINVAL_374 + Environment.NewLine + SDResources.BACKUPHE_PLEASECHEC_339, noTarget.Message);
-        Assert.StartsWith(SDResources.EMSAUTOS_ERRORINVAL_374, Send(null, "").Message);
-        Assert.StartsWith(SDResources.EMSAUTOS_ERRORFAILE_372, Send(null, @"W:\").Message);
+        Assert.Equal(SDResources.INVALID_EMS_AUTOSUPPORT_REQUEST + Environment.NewLine + SDResources.CHECK_PARAMETERS, noTarget.Message);
+        Assert.StartsWith(SDResources.INVALID_EMS_AUTOSUPPORT_REQUEST, Send(null, "").Message);
+        Assert.StartsWith(SDResources.EMS_STORAGE_SYSTEM_NOT_FOUND, Send(null, @"W:\").Message);
 
         SDMessage refused = Send(null, @"X:\");
         Assert.NotEqual(0, refused.SDError);
-        Assert.StartsWith(SDResources.EMSAUTOS_ERRORSENDI_373 + Environment.NewLine, refused.Message);
+        Assert.StartsWith(SDResources.SENDING_EMS_AUTOSUPPORT_FAILED + Environment.NewLine, refused.Message);
         Assert.Contains("vs9", refused.Message);
         Assert.Empty(storage.EmsMessages);
     }

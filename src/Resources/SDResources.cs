@@ -2,10 +2,10 @@ namespace SnapDrive.Resources
 {
     public static class SDResources
     {
-        public const string BACKUPHE_PLEASECHEC_339 = "Please check the parameters and try again.";
-        public const string EMSAUTOS_ERRORFAILE_372 = "Error: failed to find the storage system of the specified storage resource.";
-        public const string EMSAUTOS_ERRORSENDI_373 = "Error sending the EMS autosupport message.";
-        public const string EMSAUTOS_ERRORINVAL_374 = "Error: invalid EMS autosupport request.";
+        public const string CHECK_PARAMETERS = "Please check the parameters and try again.";
+        public const string EMS_STORAGE_SYSTEM_NOT_FOUND = "Error: failed to find the storage system of the specified storage resource.";
+        public const string SENDING_EMS_AUTOSUPPORT_FAILED = "Error sending the EMS autosupport message.";
+        public const string INVALID_EMS_AUTOSUPPORT_REQUEST = "Error: invalid EMS autosupport request.";
         public const string NO_SNAPMIRROR_RELATIONSHIP = "No SnapMirror relationship is specified.";
         public const string SOURCESTORAGELOCATION_NOT_SPECIFIED = "The source storage system or volume name in the SnapMirror relationship is not specified.";
         public const string DESTINATIONSTORAGELOCATION_NOT_SPECIFIED = "The destination storage system or volume name in the SnapMirror relationship is not specified.";
