@@ -57,9 +57,9 @@ namespace SnapDrive.Nsf.Core
                 }
                 else
                 {
-                    List<SDStorageResource> iList = new List<SDStorageResource>();
-                    iList.Add(request.StorageResource);
-                    ResourceGraphInfo resourceGraphInfo = ResourceGraphHelper.GetResourceGraphInfo(iList, false);
+                    List<SDStorageResource> storageResources = new List<SDStorageResource>();
+                    storageResources.Add(request.StorageResource);
+                    ResourceGraphInfo resourceGraphInfo = ResourceGraphHelper.GetResourceGraphInfo(storageResources, false);
                     StorageSystemResourceGraphInfo storageSystemResourceGraphInfo = ResourceGraphHelper.GetResourceGraphInfoPerStorageSystem(resourceGraphInfo);
 
                     if(storageSystemResourceGraphInfo != null && storageSystemResourceGraphInfo.StorageSystemResourceGraph != null && storageSystemResourceGraphInfo.StorageSystemResourceGraph.Count() > 0)
@@ -149,7 +149,7 @@ namespace SnapDrive.Nsf.Core
                 NsfException nsfEx = ex as NsfException;
                 if (nsfEx != null)
                 {
-                    response.Message = (SDMessage)nsfEx;
+                    response.Message = nsfEx;
                 }
 
                 else
