@@ -86,7 +86,7 @@ namespace SnapDrive.Nsf.Core.WindowsFileSystemFootprintHelper
         {
             NsfLogger.LogBeginFunction();
 
-            Dictionary<SDStorageResource, SDStorageObjectGraph> HostVolToStorageResourcesMap = new Dictionary<SDStorageResource, SDStorageObjectGraph>();
+            Dictionary<SDStorageResource, SDStorageObjectGraph> hostVolToStorageResourcesMap = new Dictionary<SDStorageResource, SDStorageObjectGraph>();
 
             try
             {
@@ -94,11 +94,11 @@ namespace SnapDrive.Nsf.Core.WindowsFileSystemFootprintHelper
                 request.Host = hostName;
                 request.GetDiskOnVmdks = SiConfigSettings.ShouldDiscoverVMDKs;
                 request.GetFlexCloneLevel = getFlexCloneLevel;
-                NsfLogger.LogTrace(string.Format("ApplyStorageAttributes: BEFORE calling GetDisks()"));
+                NsfLogger.LogTrace("ApplyStorageAttributes: BEFORE calling GetDisks()");
                 SDAdaptor.HostDiskManagementServiceProvider proxyDiskMgmt = new SDAdaptor.HostDiskManagementServiceProvider();
 
                 var getDisksResponse = proxyDiskMgmt.GetDisks(request);
-                NsfLogger.LogTrace(string.Format("ApplyStorageAttributes: AFTER calling GetDisks()"));
+                NsfLogger.LogTrace("ApplyStorageAttributes: AFTER calling GetDisks()");
 
                 if (getDisksResponse == null || getDisksResponse.Disks == null)
                 {
@@ -107,7 +107,7 @@ namespace SnapDrive.Nsf.Core.WindowsFileSystemFootprintHelper
                 if (getDisksResponse.Disks.Count == 0)
                 {
                     NsfLogger.LogTrace("getDisksResponse.Disks.Count = 0.");
-                    return HostVolToStorageResourcesMap;
+                    return hostVolToStorageResourcesMap;
                 }
                 NsfLogger.LogTrace(string.Format("getDisksResponse.Disks = {0}", getDisksResponse.Disks.Count()));
 
@@ -154,35 +154,33 @@ namespace SnapDrive.Nsf.Core.WindowsFileSystemFootprintHelper
                         NsfLogger.LogTrace("vdInfo.szFilerName is null or empty");
                     }
 
-                    var checkCheckfound = !(bCheckCModeList || bCheck7ModeList);
+                    var filerFound = !(bCheckCModeList || bCheck7ModeList);
 
-                    if (!checkCheckfound)
+                    if (!filerFound)
                     {
                         if (bCheckCModeList && (null != filerId) && filerId.IsValid)
                         {
-                            var cmodeFilers = storageSystemsCMode.Select(storageSystemId => storageSystemId);
-                            if (cmodeFilers.Where(storageSystemId => storageSystemId == filerId).Count() > 0)
+                            if (storageSystemsCMode.Where(storageSystemId => storageSystemId == filerId).Count() > 0)
                             {
-                                checkCheckfound = true;
+                                filerFound = true;
                                 NsfLogger.LogTrace("Found this in C-mode filer list");
                             }
                         }
 
-                        if (!checkCheckfound)
+                        if (!filerFound)
                         {
                             if (bCheck7ModeList)
                             {
-                                var OffModeFilers = storageSystems7Mode.Select(storageSystem => storageSystem);
-                                if (OffModeFilers.Where(storageSystem => 0 == String.Compare(storageSystem, vdInfo.szFilerName, true)).Count() > 0)
+                                if (storageSystems7Mode.Where(storageSystem => 0 == String.Compare(storageSystem, vdInfo.szFilerName, true)).Count() > 0)
                                 {
-                                    checkCheckfound = true;
+                                    filerFound = true;
                                     NsfLogger.LogTrace("Found this in 7-mode filer list");
                                 }
                             }                            
                         }
                     }
 
-                    if (!checkCheckfound) 
+                    if (!filerFound) 
                     {
                         NsfLogger.LogTrace(String.Format("skip this filer - {0}", vdInfo.szFilerName));
                         continue;
@@ -199,10 +197,10 @@ namespace SnapDrive.Nsf.Core.WindowsFileSystemFootprintHelper
                     SDStorageFootprint lunToFsFootprint     = new SDStorageFootprint(fs, lun);
                     SDStorageObjectGraph fsToLunsGraph      = new SDStorageObjectGraph(fs);
                     fsToLunsGraph.AddEdge(lunToFsFootprint);
-                    HostVolToStorageResourcesMap.Add(fs, fsToLunsGraph);
+                    hostVolToStorageResourcesMap.Add(fs, fsToLunsGraph);
 
                 }
-                if (HostVolToStorageResourcesMap.Count() == 0)
+                if (hostVolToStorageResourcesMap.Count() == 0)
                 {
                     if ((storageSystemsCMode != null && storageSystemsCMode.Count() > 0) ||
                         (storageSystems7Mode != null && storageSystems7Mode.Count() > 0))
@@ -221,7 +219,7 @@ namespace SnapDrive.Nsf.Core.WindowsFileSystemFootprintHelper
                 NsfLogger.LogEndFunction();
             }
 
-            return HostVolToStorageResourcesMap;
+            return hostVolToStorageResourcesMap;
         }
         #endregion
     }
