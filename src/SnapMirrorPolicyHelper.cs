@@ -81,7 +81,7 @@ namespace SnapDrive.Nsf.Core
                     }
                 }
 
-                if (request.RetentionPolicyRules == null || request.RetentionPolicyRules.Count() == 0 || request.RetentionPolicyRules.Select(rule => rule).Where(rule => string.IsNullOrEmpty(rule.SnapLabel) || string.IsNullOrEmpty(rule.NumberOfSnapsToKeep)).Count() > 0)
+                if (request.RetentionPolicyRules == null || request.RetentionPolicyRules.Count() == 0 || request.RetentionPolicyRules.Where(rule => string.IsNullOrEmpty(rule.SnapLabel) || string.IsNullOrEmpty(rule.NumberOfSnapsToKeep)).Count() > 0)
                 {
                     NsfLogger.LogError("No SnapMirror retention policy rule is specified.");
                     throw new NsfException(Resources.SDResources.NO_SNAPMIRROR_RETENTIONRULE);
@@ -133,7 +133,7 @@ namespace SnapDrive.Nsf.Core
                     }
                 }
 
-                if (request.RetentionPolicyRules == null || request.RetentionPolicyRules.Count() == 0 || request.RetentionPolicyRules.Select(rule => rule).Where(rule => string.IsNullOrEmpty(rule.SnapLabel)).Count() > 0)
+                if (request.RetentionPolicyRules == null || request.RetentionPolicyRules.Count() == 0 || request.RetentionPolicyRules.Where(rule => string.IsNullOrEmpty(rule.SnapLabel)).Count() > 0)
                 {
                     NsfLogger.LogError("No SnapMirror retention policy rule is specified.");
                     throw new NsfException(Resources.SDResources.NO_SNAPMIRROR_RETENTIONRULE);
@@ -149,10 +149,10 @@ namespace SnapDrive.Nsf.Core
         /// <summary>
         /// Generate the RelationshipRetentionPolicyRuleInfo array for each relationship.
         /// </summary>
-        /// <param name="relationshipStatuList">The array of relationship status.</param>
+        /// <param name="relationshipStatusList">The array of relationship status.</param>
         /// <param name="responseRetentionPolicy">Response of GetSnapMirrorPolicy.</param>
         /// <returns>The array of RelationshipRetentionPolicyRuleInfo.</returns>
-        public static List<RelationshipRetentionPolicyRuleInfo> GenerateRelationshipRetentionPolicyRuleInfo(IEnumerable<SnapMirrorRelationshipStatus> relationshipStatuList, GetRetentionPolicyResponse responseRetentionPolicy)
+        public static List<RelationshipRetentionPolicyRuleInfo> GenerateRelationshipRetentionPolicyRuleInfo(IEnumerable<SnapMirrorRelationshipStatus> relationshipStatusList, GetRetentionPolicyResponse responseRetentionPolicy)
         {
             try
             {
@@ -166,20 +166,20 @@ namespace SnapDrive.Nsf.Core
                 List<RelationshipRetentionPolicyRuleInfo> retentionPolicyList = new List<RelationshipRetentionPolicyRuleInfo>();
                 if (responseRetentionPolicy.PolicyRules != null)
                 {
-                    foreach (var relationshipStatus in relationshipStatuList)
+                    foreach (var relationshipStatus in relationshipStatusList)
                     {
                         RelationshipRetentionPolicyRuleInfo policyRuleInfo = new RelationshipRetentionPolicyRuleInfo();
                         policyRuleInfo.Result = responseRetentionPolicy.Result;
                         policyRuleInfo.SnapMirrorRelationship = relationshipStatus.SnapMirrorRelationship;
                         policyRuleInfo.RetentionPolicyName = relationshipStatus.SnapMirrorPolicyName;
-                        policyRuleInfo.RetentionPolicyRules = responseRetentionPolicy.PolicyRules.Select(policy => policy).Where(policy => string.Compare(policy.SnapMirrorPolicy, relationshipStatus.SnapMirrorPolicyName, true) == 0).ToArray();
+                        policyRuleInfo.RetentionPolicyRules = responseRetentionPolicy.PolicyRules.Where(policy => string.Compare(policy.SnapMirrorPolicy, relationshipStatus.SnapMirrorPolicyName, true) == 0).ToArray();
                         retentionPolicyList.Add(policyRuleInfo);
                     }
                 }
                 else
                 {
                     NsfLogger.LogTrace("No policy rules exist for the relationships.");
-                    foreach (var relationshipStatus in relationshipStatuList)
+                    foreach (var relationshipStatus in relationshipStatusList)
                     {
                         RelationshipRetentionPolicyRuleInfo policyRuleInfo = new RelationshipRetentionPolicyRuleInfo();
                         policyRuleInfo.Result = responseRetentionPolicy.Result;
@@ -324,7 +324,7 @@ namespace SnapDrive.Nsf.Core
 
                         if (policy.Value != null && policy.Value.Count() > 0)
                         {
-                            var ruleInPolicy = policy.Value.Select(policyRule => policyRule).Where(policyRule => string.Compare(policyRule.SnapLabel, ruleInRequest.SnapLabel, true) == 0);
+                            var ruleInPolicy = policy.Value.Where(policyRule => string.Compare(policyRule.SnapLabel, ruleInRequest.SnapLabel, true) == 0);
                             if (ruleInPolicy != null && ruleInPolicy.Count() > 0)
                             {
                                 NsfLogger.LogTrace(string.Format("Policy {0} rule {1} exists.", policy.Key, ruleInRequest.SnapLabel));
@@ -350,7 +350,7 @@ namespace SnapDrive.Nsf.Core
         /// </summary>
         /// <param name="request">Request parameters passed by user.</param>
         /// <returns>The list of retention policy rules.</returns>
-        public static IEnumerable<SnapDrive.Nsf.Interfaces.RetentionPolicyRule> GetRetentionPolicyFromRelationship(SDRetentionPolicyRuleRemoveRequest request)
+        public static IEnumerable<RetentionPolicyRule> GetRetentionPolicyFromRelationship(SDRetentionPolicyRuleRemoveRequest request)
         {
             try
             {
@@ -363,7 +363,7 @@ namespace SnapDrive.Nsf.Core
                     return null;
                 }
 
-                IEnumerable<RetentionPolicyRule> retentionPolicyList = getResponse.RelationshipRetentionPolicyRuleInfo.SelectMany((ruleInfo) => { return ruleInfo.RetentionPolicyRules.Select(policyRule => policyRule); });
+                IEnumerable<RetentionPolicyRule> retentionPolicyList = getResponse.RelationshipRetentionPolicyRuleInfo.SelectMany(ruleInfo => ruleInfo.RetentionPolicyRules);
                 return retentionPolicyList;
             }
 
