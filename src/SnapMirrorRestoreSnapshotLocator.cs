@@ -136,11 +136,11 @@ namespace SnapDrive.Nsf.Core
             if (obj == null)
                 return base.Equals(obj);
 
-            SnapMirrorRestoreSnapshotLocator dataStorageResourceEx = obj as SnapMirrorRestoreSnapshotLocator;
-            if (dataStorageResourceEx == null)
+            SnapMirrorRestoreSnapshotLocator locator = obj as SnapMirrorRestoreSnapshotLocator;
+            if (locator == null)
                 return false;
             else
-                return Equals(dataStorageResourceEx);
+                return Equals(locator);
         }
 
         /// <summary>
